@@ -1,0 +1,11 @@
+namespace BingleMaps.Models
+{
+    /// <summary>
+    /// Choice between the street and satellite map display.
+    /// </summary>
+    public enum MapView
+    {
+        Street,
+        Satellite
+    }
+}
