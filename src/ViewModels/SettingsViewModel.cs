@@ -231,20 +231,20 @@ namespace BingleMaps.ViewModels
         }
 
         /// <summary>
-        /// Any source other than Google Maps is treated as Bing. Any view other than Road gets the
+        /// Any source other than Google Maps is treated as Bing. Any view other than Street gets the
         /// imagery variant: Hybrid for Google, Aerial for Bing.
         /// </summary>
         private void UpdateMapTileSource()
         {
             MapTileSource = MapSource == MapSourceGoogle ? (
-                MapView == MapView.Road ? (TileSource)new GoogleMapSource { MapType = GoogleMapsType.Street } :
+                MapView == MapView.Street ? (TileSource)new GoogleMapSource { MapType = GoogleMapsType.Street } :
                     new GoogleMapSource { MapType = GoogleMapsType.Hybrid }) :
-                MapView == MapView.Road ? (TileSource)new BingMapsRoad() :
+                MapView == MapView.Street ? (TileSource)new BingMapsRoad() :
                     new BingMapsAerial();
         }
 
         /// <summary>
-        /// Starts as Google Street, matching the default source with the Road view. It is only
+        /// Starts as Google Street, matching the default source with the Street view. It is only
         /// recomputed when MapSource or MapView changes.
         /// </summary>
         [DoNotSerialize]
