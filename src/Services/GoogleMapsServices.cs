@@ -31,7 +31,10 @@ namespace BingleMaps.Services
         private static readonly string _language = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
         private static readonly string _region = RegionInfo.CurrentRegion.TwoLetterISORegionName;
 
-        private const string BaseApiUrl = "https://maps.googleapis.com/maps/api";
+        /// <summary>
+        /// The web service's address; a setting may point it elsewhere, such as a stand-in on this machine.
+        /// </summary>
+        public static string BaseApiUrl = "https://maps.googleapis.com/maps/api";
         private const string ApiKey = "YOUR_GOOGLE_API_KEY";
 
         /// <summary>
