@@ -85,6 +85,15 @@ namespace BingleMaps.Views
 
             // Subscribed for the whole life of the page and never removed.
             _mainViewModel.PropertyChanged += OnIsFollowingCurrentLocationChanged;
+
+            // The map-mode picker changes the tile source while this page is shown.
+            _mainViewModel.Settings.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "MapTileSource")
+                {
+                    RefreshTileSource();
+                }
+            };
 		}
 
 		#endregion
@@ -920,6 +929,13 @@ namespace BingleMaps.Views
             AppBarMenuItemItinerary.IsEnabled = _mainViewModel.Itineraries != null;
             ZoomBar.Visibility = _mainViewModel.Settings.ShowZoomBar ? Visibility.Visible : Visibility.Collapsed;
             Map.AnimationLevel = _mainViewModel.Settings.UseMapAnimation ? AnimationLevel.Full : AnimationLevel.UserInput;
+            RefreshTileSource();
+        }
+
+        private void RefreshTileSource()
+        {
+            TileLayer.TileSources.Clear();
+            TileLayer.TileSources.Add(_mainViewModel.Settings.MapTileSource);
         }
 
         private void AppBarMenuItemItineraryClick(object sender, EventArgs e)
