@@ -151,6 +151,14 @@ namespace BingleMaps.Tests
         }
 
         [Fact]
+        public void APinsImageIsAStaticMapOfItsPlace()
+        {
+            var image = GoogleMapsServices.GetStaticMap(OperaHouse, 15, new Size { Width = 125, Height = 125 });
+
+            Assert.Equal(GoogleMapsServices.BaseApiUrl + "/staticmap?sensor=true&center=-33.8568,151.2153&zoom=15&size=125x125", image);
+        }
+
+        [Fact]
         public void WithTheServiceStoppedARequestGivesNull()
         {
             var stopped = new GoogleMapsServer();

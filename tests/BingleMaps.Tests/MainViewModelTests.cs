@@ -138,6 +138,19 @@ namespace BingleMaps.Tests
         }
 
         [Fact]
+        public void SwitchFromToLocationsSwapsTheDirectionsEnds()
+        {
+            var main = Woken();
+            main.DirectionsCriteria.From.Input = "Sydney Opera House";
+            main.DirectionsCriteria.To.Input = "Bondi Beach";
+
+            main.SwitchFromToLocationsCommand.Execute(null);
+
+            Assert.Equal("Bondi Beach", main.DirectionsCriteria.From.Input);
+            Assert.Equal("Sydney Opera House", main.DirectionsCriteria.To.Input);
+        }
+
+        [Fact]
         public void EditingAPinOpensThePinPageForIt()
         {
             var frame = new PhoneApplicationFrame();
