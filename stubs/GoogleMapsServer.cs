@@ -137,7 +137,7 @@ namespace BingleMaps.Stubs
         {
             var address = query["address"];
             if (address != null)
-                return Results(_places.Where(p => Contains(p.Name, address) || Contains(p.Address, address)), false);
+                return Results(PlacesAt(address), false);
 
             var at = ParsePoint(query["latlng"]);
             return Results(_places
@@ -227,12 +227,24 @@ namespace BingleMaps.Stubs
         }
 
         /// <summary>
+        /// The places whose name or address holds the text.
+        /// </summary>
+        IEnumerable<GazetteerPlace> PlacesAt(string text)
+        {
+            return _places.Where(p => Contains(p.Name, text) || Contains(p.Address, text));
+        }
+
+        /// <summary>
         /// A "lat,lng" text, or the first place whose name or address holds the text.
         /// </summary>
         Point Resolve(string text)
         {
-            var place = _places.FirstOrDefault(p => text != null && (Contains(p.Name, text) || Contains(p.Address, text)));
-            return ParsePoint(text) ?? (place == null ? null : place.Location);
+            var point = ParsePoint(text);
+            if (point != null || text == null)
+                return point;
+
+            var place = PlacesAt(text).FirstOrDefault();
+            return place == null ? null : place.Location;
         }
 
         static Point ParsePoint(string text)

@@ -27,7 +27,6 @@ namespace System.Windows
             var appXaml = Path.Combine(AppContext.BaseDirectory, "App.xaml");
             foreach (var resource in XDocument.Load(appXaml).Descendants(XName.Get("String", SystemNamespace)))
                 Resources[(string)resource.Attribute(XName.Get("Key", XamlNamespace))] = resource.Value;
-            _current = this;
         }
 
         public Dictionary<object, object> Resources { get; private set; }
