@@ -11,7 +11,7 @@ namespace BingleMaps
         /// <summary>
         /// The assembly's version, stamped on saved state by MainViewModel.Sleep.
         /// </summary>
-        public static readonly Version CurrentVersion = typeof(Globals).Assembly.GetName().Version;
+        public static readonly Version CurrentVersion = new Version(typeof(Globals).Assembly.FullName.Split('=')[1].Split(',')[0]);
 
         /// <summary>
         /// Saved state stamped with an older version than this is cleared on Wake.
