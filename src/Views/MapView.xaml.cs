@@ -868,17 +868,16 @@ namespace BingleMaps.Views
 
         private void AppBarMenuItemSyncClick(object sender, EventArgs e)
         {
-            ProgressBar.IsIndeterminate = true;
-            AppBarMenuItemSync.IsEnabled = false;
-
-            // With no stored login, the user is sent to sign in first. The progress bar and the
-            // disabled sync item are left as they are for that page to handle.
+            // With no stored login, the user is sent to sign in first; the progress bar and the
+            // disabled sync item are only set when a sync really starts.
             if (_mainViewModel.Settings.DropNetUserLogin == null)
             {
                 NavigationService.Navigate(new Uri("/Views/DropBoxView.xaml", UriKind.Relative));
                 return;
             }
 
+            ProgressBar.IsIndeterminate = true;
+            AppBarMenuItemSync.IsEnabled = false;
             Sync();
         }
 
