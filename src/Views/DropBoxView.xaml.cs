@@ -159,13 +159,17 @@ namespace BingleMaps.Views
 
             ProgressBar.IsIndeterminate = true;
 
-            // On an OK response nothing happens here and the progress bar stays running; only a
-            // failure stops it and shows a message.
+            // The callback stops the progress bar on every answer; on OK it goes on to the login
+            // panel, and a failure shows a message.
             DropBoxServices.CreateAccount(RegisterEmailTextBox.Text, FirstNameTextBox.Text, LastNameTextBox.Text, RegisterPasswordBox.Password, rsp =>
             {
-                if (rsp.StatusCode == System.Net.HttpStatusCode.OK) return;
-
                 ProgressBar.IsIndeterminate = false;
+                if (rsp.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    GoToLoginButtonClick(sender, e);
+                    return;
+                }
+
                 MessageBox.Show("There was a problem creating your DropBox account, please try again later.", "Register Failed", MessageBoxButton.OK);
             });
         }
