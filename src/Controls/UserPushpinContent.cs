@@ -30,21 +30,24 @@ namespace BingleMaps.Controls
         {
             DefaultStyleKey = typeof(UserPushpinContent);
 
-            // DataContext is read once in the constructor; if it is not a UserPin yet, no address
-            // lookup runs and _userPin stays null.
-            _userPin = DataContext as UserPin;
-            if (_userPin == null) return;
-
-            if (_userPin.Address == null)
+            // DataContext is inherited only once the control is in the tree, so it is read on
+            // Loaded; if it is not a UserPin, no address lookup runs and _userPin stays null.
+            Loaded += (sender, args) =>
             {
-                // The address is fetched only when missing, and only the first result's formatted
-                // address is used; an empty or null result leaves it unset.
-                GoogleMapsServices.GetPlaceDetails(_userPin.Location, (IEnumerable<PlaceDetails> places) =>
+                _userPin = DataContext as UserPin;
+                if (_userPin == null) return;
+
+                if (_userPin.Address == null)
                 {
-                    if (places == null || places.Count() == 0) return;
-                    _userPin.Address = places.First().FormattedAddress;
-                });
-            }
+                    // The address is fetched only when missing, and only the first result's formatted
+                    // address is used; an empty or null result leaves it unset.
+                    GoogleMapsServices.GetPlaceDetails(_userPin.Location, (IEnumerable<PlaceDetails> places) =>
+                    {
+                        if (places == null || places.Count() == 0) return;
+                        _userPin.Address = places.First().FormattedAddress;
+                    });
+                }
+            };
 
             VisualStateManager.GoToState(this, IsExpanded ? "Expanded" : "Collapsed", true);
 
@@ -66,10 +69,10 @@ namespace BingleMaps.Controls
         /// </summary>
         public override void OnApplyTemplate()
         {
-            ((CaptionButton)GetTemplateChild("FromButton")).Click += FromButtonClick;
-            ((CaptionButton)GetTemplateChild("ToButton")).Click += ToButtonClick;
-            ((CaptionButton)GetTemplateChild("DeleteButton")).Click += DeleteButtonClick;
-            ((CaptionButton)GetTemplateChild("PinButton")).Click += PinButtonClick;
+            ((CaptionButton)GetTemplateChild("FromButton")).Click += (s, e) => { if (FromButtonClick != null) FromButtonClick(s, e); };
+            ((CaptionButton)GetTemplateChild("ToButton")).Click += (s, e) => { if (ToButtonClick != null) ToButtonClick(s, e); };
+            ((CaptionButton)GetTemplateChild("DeleteButton")).Click += (s, e) => { if (DeleteButtonClick != null) DeleteButtonClick(s, e); };
+            ((CaptionButton)GetTemplateChild("PinButton")).Click += (s, e) => { if (PinButtonClick != null) PinButtonClick(s, e); };
         }
 
         public event RoutedEventHandler FromButtonClick;
