@@ -29,7 +29,7 @@ namespace BingleMaps.Controls
             // A template without that part leaves Click never raised.
             if (hlb == null) return;
 
-            hlb.Click += Click;
+            hlb.Click += (s, e) => { if (Click != null) Click(this, e); };
             // Marks taps as handled so they do not bubble to parents such as a list item or the
             // map.
             hlb.Tap += (s, e) => e.Handled = true;
