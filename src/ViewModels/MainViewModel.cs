@@ -473,8 +473,8 @@ namespace BingleMaps.ViewModels
 				              	};
 			}
 
-			// The watcher is started and the handler attached only inside this block, so the
-			// handler is subscribed at most once per instance while Settings stays set.
+			// The handler is attached only inside this block, so it is subscribed at most once per
+			// instance while Settings stays set; the watcher that Sleep stopped starts on every Wake.
 			if(Settings == null)
 			{
 				data = LocalServices.LoadLocalSetting("Settings");
@@ -485,10 +485,6 @@ namespace BingleMaps.ViewModels
 				else
 				{
 					Settings = new SettingsViewModel();
-				}
-				if(Settings.EnableLocationService)
-				{
-					GeoWatcher.Start();
 				}
 				Settings.PropertyChanged += (s, e) =>
 				                            	{
@@ -507,6 +503,10 @@ namespace BingleMaps.ViewModels
 				                            			CurrentLocation = null;
 				                            		}
 				                            	};
+			}
+			if(Settings.EnableLocationService)
+			{
+				GeoWatcher.Start();
 			}
 		}
 		#endregion

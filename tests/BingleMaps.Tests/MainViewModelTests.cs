@@ -131,6 +131,11 @@ namespace BingleMaps.Tests
             GeoCoordinateWatcher.EmulatePosition(new GeoCoordinate(10, 11));
             Assert.Equal(new GeoCoordinate(10, 11), main.CurrentLocation);
 
+            main.Sleep();   // the phone suspends the app and resumes the same instance
+            main.Wake();
+            GeoCoordinateWatcher.EmulatePosition(new GeoCoordinate(10, 11.5));
+            Assert.Equal(new GeoCoordinate(10, 11.5), main.CurrentLocation);
+
             main.Settings.EnableLocationService = false;
             Assert.Null(main.CurrentLocation);
             GeoCoordinateWatcher.EmulatePosition(new GeoCoordinate(10, 12));
