@@ -73,8 +73,8 @@ namespace BingleMaps.Services
             client.ExecuteAsync(
                 new RestRequest(
                    _baseDirectionsUrl
-                    + "&origin=" + origin
-                    + "&destination=" + destination
+                    + "&origin=" + HttpUtility.UrlEncode(origin)
+                    + "&destination=" + HttpUtility.UrlEncode(destination)
                     + "&mode=" + travelMode
                     + (routingMethod == null ? null : "&avoid=" + routingMethod)
                     + "&units=" + travelUnit
@@ -244,7 +244,7 @@ namespace BingleMaps.Services
                 new RestRequest(
                     _baseAutoCompleteUrl
                     + "&location=" + location
-                    + "&input=" + input
+                    + "&input=" + HttpUtility.UrlEncode(input)
                     )
                 , restRsp =>
                 {

@@ -127,6 +127,12 @@ namespace BingleMaps.Tests
             var picked = new PopulatingEventArgs();
             query.CommandSuggest.Execute(picked);
             Assert.True(picked.Cancel);
+
+            completed.Reset();
+            query.Input = "Sydney & Bondi";    // three places start with "Sydney ", none with all of it
+            query.CommandSuggest.Execute(new PopulatingEventArgs());
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Empty(query.Suggestions);
         }
 
         [Fact]
@@ -146,6 +152,9 @@ namespace BingleMaps.Tests
             var from = new Location { Latitude = -33.8568, Longitude = 151.2153 }.ToString();
             route = Answer<Route>(done => GoogleMapsServices.GetDirections(from, "Taronga Zoo", TravelMode.Walking, RoutingMethod.Default, SettingsViewModel.UnitKey.Imperial, done));
             Assert.All(route.Legs.Single().Steps, s => Assert.EndsWith(" mi", s.Distance.Text));
+
+            route = Answer<Route>(done => GoogleMapsServices.GetDirections("Central Station", "Oxford St & Bourke St", TravelMode.Driving, RoutingMethod.Default, SettingsViewModel.UnitKey.Metric, done));
+            Assert.Equal("Central Station to Oxford St & Bourke St", route.Summary);
 
             Assert.Null(Answer<Route>(done => GoogleMapsServices.GetDirections("Atlantis", "Bondi Beach", TravelMode.Driving, RoutingMethod.Default, SettingsViewModel.UnitKey.Metric, done)));
         }
