@@ -607,7 +607,7 @@ namespace BingleMaps.Views
 
 			// The picked index is matched against the key order by counting in the lambda. All
 			// pins from one search share one color.
-			var colorIndex = _rdm.Next(SettingsViewModel.AvailablePushpinColors.Count - 1);
+			var colorIndex = _rdm.Next(SettingsViewModel.AvailablePushpinColors.Count);
 			int i = 0;
 			string color = SettingsViewModel.AvailablePushpinColors[SettingsViewModel.AvailablePushpinColors.Keys.First(key => i++ == colorIndex)];
 
@@ -662,7 +662,7 @@ namespace BingleMaps.Views
 			_mainViewModel.EditingUserPin = null;
 
             var locationCollection = new LocationCollection();
-			var colorIndex = _rdm.Next(SettingsViewModel.AvailablePushpinColors.Count - 1);
+			var colorIndex = _rdm.Next(SettingsViewModel.AvailablePushpinColors.Count);
 			int i = 0;
             string color = SettingsViewModel.AvailablePushpinColors[SettingsViewModel.AvailablePushpinColors.Keys.First(key => i++ == colorIndex)];
 
