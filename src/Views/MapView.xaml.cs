@@ -86,7 +86,8 @@ namespace BingleMaps.Views
             // Subscribed for the whole life of the page and never removed.
             _mainViewModel.PropertyChanged += OnIsFollowingCurrentLocationChanged;
 
-            // The map-mode picker changes the tile source while this page is shown.
+            // The map-mode picker and the layers page change the tile source; the handler, like the
+            // one above, lives as long as the page, so it follows both.
             _mainViewModel.Settings.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == "MapTileSource")
@@ -94,6 +95,7 @@ namespace BingleMaps.Views
                     RefreshTileSource();
                 }
             };
+            RefreshTileSource();
 		}
 
 		#endregion
@@ -928,7 +930,6 @@ namespace BingleMaps.Views
             AppBarMenuItemItinerary.IsEnabled = _mainViewModel.Itineraries != null;
             ZoomBar.Visibility = _mainViewModel.Settings.ShowZoomBar ? Visibility.Visible : Visibility.Collapsed;
             Map.AnimationLevel = _mainViewModel.Settings.UseMapAnimation ? AnimationLevel.Full : AnimationLevel.UserInput;
-            RefreshTileSource();
         }
 
         private void RefreshTileSource()
