@@ -142,16 +142,16 @@ namespace BingleMaps.Services
                         return;
                     }
 
-                    UserPin localUserPin;
+                    UserPin matchingUserPin;
                     UserPinChange userPinChange;
 
                     // A stored pin missing locally is added unless there is a pending change for
                     // it. A pending change here must be a delete, so that pin stays out.
                     foreach (var onlineUserPin in onlineUserPins)
                     {
-                        localUserPin = log.GetPin(onlineUserPin.Key);
+                        matchingUserPin = log.GetPin(onlineUserPin.Key);
 
-                        if (localUserPin == null)
+                        if (matchingUserPin == null)
                         {
                             userPinChange = log.GetChange(onlineUserPin.Key);
 
@@ -175,17 +175,17 @@ namespace BingleMaps.Services
 
                     // A local pin missing from the stored copy with no pending change is dropped.
                     // With a pending change, that change must be an add.
-                    foreach (var localUserPin_ in log.Pins)
+                    foreach (var localUserPin in log.Pins)
                     {
-                        localUserPin = onlineUserPins.GetUserPin(localUserPin_.Key);
+                        matchingUserPin = onlineUserPins.GetUserPin(localUserPin.Key);
 
-                        if (localUserPin == null)
+                        if (matchingUserPin == null)
                         {
-                            userPinChange = log.GetChange(localUserPin_.Key);
+                            userPinChange = log.GetChange(localUserPin.Key);
 
                             if (userPinChange == null)
                             {
-                                userPinsToBeRemoved.Add(localUserPin_);
+                                userPinsToBeRemoved.Add(localUserPin);
                                 continue;
                             }
 

@@ -8,7 +8,7 @@ using BingleMaps.Models;
 using RestSharp;
 using BingleMaps.Models.GoogleMaps;
 using Newtonsoft.Json;
-using ViewModel = BingleMaps.ViewModels.SettingsViewModel;
+using BingleMaps.ViewModels;
 using System.Collections;
 
 namespace BingleMaps.Services
@@ -48,7 +48,7 @@ namespace BingleMaps.Services
         private static readonly string _baseStaticMapUrl = "staticmap?sensor=true";
 
         #endregion
-        public static void GetDirections(string origin, string destination, TravelMode mode, RoutingMethod method, ViewModel.UnitKey unit, Action<Route> callback)
+        public static void GetDirections(string origin, string destination, TravelMode mode, RoutingMethod method, SettingsViewModel.UnitKey unit, Action<Route> callback)
         {
 
             var client = new RestClient(BaseApiUrl);
@@ -58,8 +58,8 @@ namespace BingleMaps.Services
 
             switch (unit)
             {
-                case ViewModel.UnitKey.Imperial: travelUnit = UnitImperial; break;
-                case ViewModel.UnitKey.Metric: travelUnit = UnitMetric; break;
+                case SettingsViewModel.UnitKey.Imperial: travelUnit = UnitImperial; break;
+                case SettingsViewModel.UnitKey.Metric: travelUnit = UnitMetric; break;
                 default:
                     travelUnit = autoMetric;
                     break;
@@ -359,7 +359,7 @@ namespace BingleMaps.Services
         /// </summary>
         public static Collection<int> DecodePolylineLevels(string encodedLevels)
         {
-            var encodedPointsChars = encodedLevels.ToCharArray();
+            var encodedLevelsChars = encodedLevels.ToCharArray();
             var index = 0;
 
             var totalChars = encodedLevels.Length;
@@ -371,7 +371,7 @@ namespace BingleMaps.Services
                 int charValue;
                 do
                 {
-                    charValue = encodedPointsChars[index++] - 63;
+                    charValue = encodedLevelsChars[index++] - 63;
 
                     // And add it into the list.
                     levels.Add(charValue);

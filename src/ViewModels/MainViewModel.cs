@@ -34,7 +34,7 @@ namespace BingleMaps.ViewModels
 		const string HeldUserPinPropertyName = "HeldUserPin";
 		const string EditingUserPinPropertyName = "EditingUserPin";
 		const string RouteLocationsPropertyName = "RouteLocations"; 
-		const string DirectionsCriteriaProperty = "DirectionsCriteria";
+		const string DirectionsCriteriaPropertyName = "DirectionsCriteria";
 		#endregion
 
 		#region Members
@@ -274,7 +274,7 @@ namespace BingleMaps.ViewModels
 
 			set
 			{
-				this.SetProperty(ref _directionsCriteria, value, DirectionsCriteriaProperty);
+				this.SetProperty(ref _directionsCriteria, value, DirectionsCriteriaPropertyName);
 			}
 		}
 		#endregion
@@ -358,7 +358,7 @@ namespace BingleMaps.ViewModels
 			LocalServices.SaveLocalSetting("EditingUserPinKey", EditingUserPin == null ? Guid.Empty : EditingUserPin.Key);
 			LocalServices.SaveLocalSetting(ZoomLevelPropertyName, ZoomLevel);
 			LocalServices.SaveLocalSetting(MapCenterPropertyName, MapCenter);
-			LocalServices.SaveLocalSetting(DirectionsCriteriaProperty, DirectionsCriteria);
+			LocalServices.SaveLocalSetting(DirectionsCriteriaPropertyName, DirectionsCriteria);
 			LocalServices.SaveLocalSetting(RouteLocationsPropertyName, _routeLocations);
 			LocalServices.SaveLocalSetting(ItinerariesPropertyName, Itineraries);
 			// Only the input text is kept. Wake builds a new SearchQuery from it.
@@ -444,7 +444,7 @@ namespace BingleMaps.ViewModels
 
 			if(DirectionsCriteria == null)
 			{
-				data = LocalServices.LoadLocalSetting(DirectionsCriteriaProperty);
+				data = LocalServices.LoadLocalSetting(DirectionsCriteriaPropertyName);
 				if(data is DirectionsCriteria)
 					DirectionsCriteria = (DirectionsCriteria) data;
 				else

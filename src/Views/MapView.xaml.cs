@@ -58,7 +58,7 @@ namespace BingleMaps.Views
         private readonly Random _rdm = new Random();
         private Pushpin _touchedPin;
         private bool _waitingForLocation;
-        private bool _surpassMapPan;
+        private bool _suppressMapPan;
         #endregion
 
         #region Constructors
@@ -150,16 +150,16 @@ namespace BingleMaps.Views
 	    /// the map. The guard keeps CancelMapPan attached at most once, so a single false value
 	    /// always detaches it.
 	    /// </summary>
-	    private bool SurpassMapPan
+	    private bool SuppressMapPan
 	    {
             set
             {
-                if (value == _surpassMapPan)
+                if (value == _suppressMapPan)
                 {
                     return;
                 }
 
-                _surpassMapPan = value;
+                _suppressMapPan = value;
 
                 if (value)
                 {
@@ -310,7 +310,7 @@ namespace BingleMaps.Views
 
             _touchedPin = null;
 
-            SurpassMapPan = false;
+            SuppressMapPan = false;
         }
 
         private void MapDragStarted(object sender, DragStartedGestureEventArgs e)
@@ -320,7 +320,7 @@ namespace BingleMaps.Views
 				return;
 			}
 
-            SurpassMapPan = true;
+            SuppressMapPan = true;
 		    _mainViewModel.HeldUserPin.IsMoving = true;
 		}
 
