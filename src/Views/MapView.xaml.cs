@@ -135,7 +135,7 @@ namespace BingleMaps.Views
 	    {
             // Other property changes, and updates that still give no usable position, keep the
             // wait going.
-            if (e.PropertyName != "CurrentLocation" || _mainViewModel.CurrentLocation == null || _mainViewModel.CurrentLocation.IsUnknown)
+            if (e.PropertyName != MainViewModel.CurrentLocationPropertyName || _mainViewModel.CurrentLocation == null || _mainViewModel.CurrentLocation.IsUnknown)
 	        {
                 return;
 	        }
@@ -751,7 +751,7 @@ namespace BingleMaps.Views
                 return;
             }
 
-            _mainViewModel.DirectionsCriteria.From.Input = "Current Location";
+            _mainViewModel.DirectionsCriteria.From.Input = DirectionPoint.CurrentLocationString;
         }
 
         private void SetToLocationToCurrentLocationHyperlinkButtonClick(object sender, RoutedEventArgs e)
@@ -764,7 +764,7 @@ namespace BingleMaps.Views
                 return;
             }
 
-            _mainViewModel.DirectionsCriteria.To.Input = "Current Location";
+            _mainViewModel.DirectionsCriteria.To.Input = DirectionPoint.CurrentLocationString;
         }
 
         private void UserPushpinLoaded(object sender, RoutedEventArgs e)
@@ -984,7 +984,7 @@ namespace BingleMaps.Views
 		/// </summary>
 		public void OnIsFollowingCurrentLocationChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName != "IsFollowingCurrentLocation")
+			if (e.PropertyName != MainViewModel.IsFollowingCurrentLocationPropertyName)
 			{
 				return;
 			}
