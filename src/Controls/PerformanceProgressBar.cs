@@ -6,7 +6,7 @@ namespace BingleMaps.Controls
 	/// </summary>
 	public class PerformanceProgressBar : Microsoft.Phone.Controls.PerformanceProgressBar
 	{
-		private uint _busyCount = 0;
+		private uint _busyCount;
 
 		/// <summary>
 		/// Each true adds one to a busy count and each false removes one, so overlapping operations
@@ -18,7 +18,7 @@ namespace BingleMaps.Controls
 			set
 			{
 				// The count never drops below zero, so an extra false is ignored.
-				_busyCount = (uint) ( value ? _busyCount + 1 : _busyCount > 0 ? _busyCount - 1 : 0 );
+				_busyCount = value ? _busyCount + 1 : _busyCount > 0 ? _busyCount - 1 : 0;
 				base.IsIndeterminate = _busyCount > 0;
 			}
 		}

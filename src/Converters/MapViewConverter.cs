@@ -16,9 +16,8 @@ namespace BingleMaps.Converters
                 return References.DefaultMapView;
 
             // First throws if MapViewsStatic has no entry for this view.
-            var mapType = References.MapViewsStatic.First(m =>
+            return References.MapViewsStatic.First(m =>
                                                    m.Key == (MapView) value);
-            return mapType;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -27,8 +26,7 @@ namespace BingleMaps.Converters
             if (!(value is KeyValuePair<MapView, Controls.Images.ImageBase>))
                 return MapView.Street;
 
-            var result = ((KeyValuePair<MapView, Controls.Images.ImageBase>) value).Key;
-            return result;
+            return ((KeyValuePair<MapView, Controls.Images.ImageBase>) value).Key;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace BingleMaps.Converters
         /// </summary>
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value == null ? true : ((UserPin)value).Key == ((UserPin)parameter).Key ? true : false;
+            return value == null || ((UserPin)value).Key == ((UserPin)parameter).Key;
         }
 
         /// <summary>

@@ -39,10 +39,7 @@ namespace BingleMaps.Models
                 string quadkey = TileXYToQuadKey(x, y, zoomLevel);
                 // Format argument 0 is the last quad-key digit, 0 to 3, and argument 1 the full
                 // key.
-                string uriText = String.Format(UriFormat, new object[] {quadkey[quadkey.Length - 1], quadkey});
-                Uri uri = new Uri(uriText);
-
-                return uri;
+                return new Uri(String.Format(UriFormat, quadkey[quadkey.Length - 1], quadkey));
             }
             return null;
         }

@@ -91,7 +91,7 @@ namespace BingleMaps.Models
             // The search is biased to the current map centre; the callback replaces Suggestions
             // and then runs CommandSuggestionComplete if it can execute.
             GoogleMapsServices.GetSuggestions(
-                (Location)ViewModelLocator.MainStatic.MapCenter,
+                ViewModelLocator.MainStatic.MapCenter,
                 Input,
                 predictions =>
                 {

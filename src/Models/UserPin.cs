@@ -76,7 +76,7 @@ namespace BingleMaps.Models
         }
 
         [DoNotSerialize]
-        public IEnumerable<char> FriendlyCoordinates
+        public string FriendlyCoordinates
         {
             get
             {

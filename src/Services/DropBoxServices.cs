@@ -21,8 +21,8 @@ namespace BingleMaps.Services
     public static class DropBoxServices
     {
         static DropNet.DropNetClient _client;
-        static readonly string ApiKey = ((object)Application.Current.Resources["DropBoxAppKey"]).ToString();
-        static readonly string AppSecret = ((object)Application.Current.Resources["DropBoxAppSecret"]).ToString();
+        static readonly string ApiKey = Application.Current.Resources["DropBoxAppKey"].ToString();
+        static readonly string AppSecret = Application.Current.Resources["DropBoxAppSecret"].ToString();
 
         public static void CreateAccount(string email, string firstName, string lastName, string password, Action<RestResponse> callback)
         {

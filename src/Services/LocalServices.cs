@@ -44,7 +44,7 @@ namespace BingleMaps.Services
 
             try
             {
-                return SilverlightSerializer.Deserialize((byte[]) IsolatedStorageSettings.ApplicationSettings[key]);
+                return SilverlightSerializer.Deserialize((byte[]) v);
             }
             catch { return null; }
         }

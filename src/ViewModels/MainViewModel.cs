@@ -288,7 +288,7 @@ namespace BingleMaps.ViewModels
 			// ensures.
 			SwitchFromToLocationsCommand = new RelayCommand(() =>
 			{
-				BingleMaps.Models.DirectionPoint temp = DirectionsCriteria.From;
+				DirectionPoint temp = DirectionsCriteria.From;
 				DirectionsCriteria.From = DirectionsCriteria.To;
 				DirectionsCriteria.To = temp;
 			});
@@ -480,7 +480,7 @@ namespace BingleMaps.ViewModels
 				data = LocalServices.LoadLocalSetting("Settings");
 				if(data is SettingsViewModel)
 				{
-					Settings = (SettingsViewModel) LocalServices.LoadLocalSetting("Settings");
+					Settings = (SettingsViewModel) data;
 				}
 				else
 				{

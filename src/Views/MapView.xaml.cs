@@ -952,7 +952,7 @@ namespace BingleMaps.Views
         {
             var userPin = new UserPin
                               {
-                                  Location = (Location)CatalogPushpin.Location,
+                                  Location = CatalogPushpin.Location,
                                   Icon = ((KeyValuePair<string, string>)((FrameworkElement)sender).DataContext).Value,
                                   Image = GoogleMapsServices.GetStaticMap(CatalogPushpin.Location, 15, new Models.GoogleMaps.Size
                                                                                                             {
@@ -1000,8 +1000,8 @@ namespace BingleMaps.Views
 			_mainViewModel.PropertyChanged -= OnCurrentLocationReached;
 		}
 
-		private static readonly System.Text.RegularExpressions.Regex _xmlTagRegex = new System.Text.RegularExpressions.Regex("<[^>]+>");
-        private static readonly System.Text.RegularExpressions.Regex _divTagRegex = new System.Text.RegularExpressions.Regex("<div[^>]*>");
+		private static readonly Regex _xmlTagRegex = new Regex("<[^>]+>");
+        private static readonly Regex _divTagRegex = new Regex("<div[^>]*>");
  
 
         private void OnSearch(object sender, EventArgs e)
