@@ -1,5 +1,6 @@
 using System;
 using System.Net.NetworkInformation;
+using BingleMaps.ViewModels;
 
 namespace BingleMaps
 {
@@ -11,7 +12,10 @@ namespace BingleMaps
         /// <summary>
         /// The assembly's version, stamped on saved state by MainViewModel.Sleep.
         /// </summary>
-        public static readonly Version CurrentVersion = new Version(typeof(Globals).Assembly.FullName.Split('=')[1].Split(',')[0]);
+        public static Version CurrentVersion
+        {
+            get { return ViewModelLocator.MainStatic.CurrentVersion; }
+        }
 
         /// <summary>
         /// Saved state stamped with an older version than this is cleared on Wake.
