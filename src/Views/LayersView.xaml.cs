@@ -3,7 +3,7 @@ using Microsoft.Phone.Controls;
 namespace BingleMaps.Views
 {
     /// <summary>
-    /// Picks the map source; the map page takes the new tiles when it is shown again.
+    /// Picks the map source; the map page follows the change through its settings handler.
     /// </summary>
     public partial class LayersView : PhoneApplicationPage
     {
